@@ -3,53 +3,53 @@
 #include <string.h>
 #include <time.h>
 
-typedef unsigned char B;
-typedef unsigned short W;
-typedef unsigned int D;
+typedef unsigned char BYTE;
+typedef unsigned short WORD;
+typedef unsigned int DWORD;
 
 enum { OK, ERR_BOARD_NO, ERR_NOT_ACTIVE, ERR_PORT, ERR_NO_MSG };
 enum { BOARDS = 2, PORTS = 2, QUEUE = 256 };
 
 struct frame
 {
-	B mode, type, dlc, data[64];
-	D id;
+	BYTE mode, type, dlc, data[64];
+	DWORD id;
 	unsigned long long time;
 };
 
 struct port
 {
-	D rate[2], acceptance, mask;
-	W sp[2], head, count;
-	B opmode, isocrc, fifo, format, started, tec;
+	DWORD rate[2], acceptance, mask;
+	WORD sp[2], head, count;
+	BYTE opmode, isocrc, fifo, format, started, tec;
 	struct frame q[QUEUE];
 };
 
 static struct card
 {
-	B active, irq;
+	BYTE active, irq;
 	struct port p[PORTS];
 } card[BOARDS];
 
-static const B length[16] = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 12, 16, 20, 24, 32, 48, 64 };
+static const BYTE length[16] = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 12, 16, 20, 24, 32, 48, 64 };
 
 #define BOARD if (b >= BOARDS) return ERR_BOARD_NO;
 #define CARD BOARD if (!card[b].active) return ERR_NOT_ACTIVE; struct card *c = &card[b];
 #define PORT CARD if (p >= PORTS) return ERR_PORT; struct port *o = &c->p[p];
 
-W CANFD_GetDllVersion(W *v)
+WORD CANFD_GetDllVersion(WORD *v)
 {
 	*v = 0x100;
 	return OK;
 }
 
-W CANFD_TotalBoard(B *n)
+WORD CANFD_TotalBoard(BYTE *n)
 {
 	*n = BOARDS;
 	return OK;
 }
 
-W CANFD_GetBoardInf(B b, W *vid, W *did, W *svid, W *sdid, W *saux, W *irq, B *id, B *sw)
+WORD CANFD_GetBoardInf(BYTE b, WORD *vid, WORD *did, WORD *svid, WORD *sdid, WORD *saux, WORD *irq, BYTE *id, BYTE *sw)
 {
 	BOARD
 	*vid = *did = *svid = *sdid = *saux = *irq = 0;
@@ -57,48 +57,48 @@ W CANFD_GetBoardInf(B b, W *vid, W *did, W *svid, W *sdid, W *saux, W *irq, B *i
 	return OK;
 }
 
-#define CARD_VALUE(name, value) W name(B b, B *v) { CARD *v = value; return OK; }
+#define CARD_VALUE(name, value) WORD name(BYTE b, BYTE *v) { CARD *v = value; return OK; }
 CARD_VALUE(CANFD_GetCardBoardSwitchNo, b)
 CARD_VALUE(CANFD_GetCardBoardID, b)
 CARD_VALUE(CANFD_GetCardPortNum, PORTS)
 CARD_VALUE(CANFD_GetCardFPGAFWVer, 1)
 
-W CANFD_ActiveBoard(B b)
+WORD CANFD_ActiveBoard(BYTE b)
 {
 	BOARD
 	card[b].active = 1;
 	return OK;
 }
 
-W CANFD_BoardIsActive(B b, B *a)
+WORD CANFD_BoardIsActive(BYTE b, BYTE *a)
 {
 	BOARD
 	*a = card[b].active;
 	return OK;
 }
 
-W CANFD_CloseBoard(B b)
+WORD CANFD_CloseBoard(BYTE b)
 {
 	CARD
 	memset(c, 0, sizeof *c);
 	return OK;
 }
 
-W CANFD_Reset(B b, B p)
+WORD CANFD_Reset(BYTE b, BYTE p)
 {
 	PORT
 	o->started = o->count = o->tec = 0;
 	return OK;
 }
 
-W CANFD_Init(B b, B p)
+WORD CANFD_Init(BYTE b, BYTE p)
 {
 	PORT
 	o->started = 1;
 	return OK;
 }
 
-W CANFD_SetBitRate(B b, B p, D n, D d)
+WORD CANFD_SetBitRate(BYTE b, BYTE p, DWORD n, DWORD d)
 {
 	PORT
 	o->rate[0] = n;
@@ -106,7 +106,7 @@ W CANFD_SetBitRate(B b, B p, D n, D d)
 	return OK;
 }
 
-W CANFD_SetBitRateWithSP(B b, B p, D n, D d, W nsp, W dsp)
+WORD CANFD_SetBitRateWithSP(BYTE b, BYTE p, DWORD n, DWORD d, WORD nsp, WORD dsp)
 {
 	PORT
 	CANFD_SetBitRate(b, p, n, d);
@@ -115,7 +115,7 @@ W CANFD_SetBitRateWithSP(B b, B p, D n, D d, W nsp, W dsp)
 	return OK;
 }
 
-W CANFD_GetBitRate(B b, B p, D *n, D *d)
+WORD CANFD_GetBitRate(BYTE b, BYTE p, DWORD *n, DWORD *d)
 {
 	PORT
 	*n = o->rate[0];
@@ -123,7 +123,7 @@ W CANFD_GetBitRate(B b, B p, D *n, D *d)
 	return OK;
 }
 
-W CANFD_GetBitRateWithSP(B b, B p, D *n, D *d, W *nsp, W *dsp)
+WORD CANFD_GetBitRateWithSP(BYTE b, BYTE p, DWORD *n, DWORD *d, WORD *nsp, WORD *dsp)
 {
 	PORT
 	CANFD_GetBitRate(b, p, n, d);
@@ -132,21 +132,21 @@ W CANFD_GetBitRateWithSP(B b, B p, D *n, D *d, W *nsp, W *dsp)
 	return OK;
 }
 
-W CANFD_SetFilterAllPass(B b, B p)
+WORD CANFD_SetFilterAllPass(BYTE b, BYTE p)
 {
 	PORT
 	o->acceptance = o->mask = 0;
 	return OK;
 }
 
-W CANFD_SetFilterFormat(B b, B p, B f)
+WORD CANFD_SetFilterFormat(BYTE b, BYTE p, BYTE f)
 {
 	PORT
 	o->format = f;
 	return OK;
 }
 
-W CANFD_SetFilter(B b, B p, B f, D acceptance, D mask)
+WORD CANFD_SetFilter(BYTE b, BYTE p, BYTE f, DWORD acceptance, DWORD mask)
 {
 	PORT
 	o->format = f;
@@ -156,13 +156,13 @@ W CANFD_SetFilter(B b, B p, B f, D acceptance, D mask)
 }
 
 #define OPTION(name, field) \
-	W CANFD_Set##name(B b, B p, B v) { PORT o->field = v; return OK; } \
-	W CANFD_Get##name(B b, B p, B *v) { PORT *v = o->field; return OK; }
+	WORD CANFD_Set##name(BYTE b, BYTE p, BYTE v) { PORT o->field = v; return OK; } \
+	WORD CANFD_Get##name(BYTE b, BYTE p, BYTE *v) { PORT *v = o->field; return OK; }
 OPTION(OPMode, opmode)
 OPTION(ISOCRCEn, isocrc)
 OPTION(FIFOStatus, fifo)
 
-W CANFD_GetCANStatus(B b, B p, W *status, B *tec, B *rec)
+WORD CANFD_GetCANStatus(BYTE b, BYTE p, WORD *status, BYTE *tec, BYTE *rec)
 {
 	PORT
 	*status = *rec = 0;
@@ -170,28 +170,28 @@ W CANFD_GetCANStatus(B b, B p, W *status, B *tec, B *rec)
 	return OK;
 }
 
-W CANFD_GetBUSDiagnostic(B b, B p, D *d0, D *d1)
+WORD CANFD_GetBUSDiagnostic(BYTE b, BYTE p, DWORD *d0, DWORD *d1)
 {
 	PORT
 	*d0 = *d1 = 0;
 	return OK;
 }
 
-W CANFD_InstallIrq(B b)
+WORD CANFD_InstallIrq(BYTE b)
 {
 	CARD
 	c->irq = 1;
 	return OK;
 }
 
-W CANFD_RemoveIrq(B b)
+WORD CANFD_RemoveIrq(BYTE b)
 {
 	CARD
 	c->irq = 0;
 	return OK;
 }
 
-W CANFD_GetIrqStatus(B b, B *st)
+WORD CANFD_GetIrqStatus(BYTE b, BYTE *st)
 {
 	CARD
 	*st = 0;
@@ -201,7 +201,7 @@ W CANFD_GetIrqStatus(B b, B *st)
 	return OK;
 }
 
-W CANFD_SendCANMsg(B b, B p, B mode, D id, B type, B dlc, B *data)
+WORD CANFD_SendCANMsg(BYTE b, BYTE p, BYTE mode, DWORD id, BYTE type, BYTE dlc, BYTE *data)
 {
 	PORT
 	struct timespec t;
@@ -222,14 +222,14 @@ W CANFD_SendCANMsg(B b, B p, B mode, D id, B type, B dlc, B *data)
 	return OK;
 }
 
-W CANFD_RecvCANMsgCnt(B b, B p, W *n)
+WORD CANFD_RecvCANMsgCnt(BYTE b, BYTE p, WORD *n)
 {
 	PORT
 	*n = o->count;
 	return OK;
 }
 
-W CANFD_RecvCANMsg(B b, B p, B *mode, D *id, B *type, B *dlc, B *data, D *high, D *low)
+WORD CANFD_RecvCANMsg(BYTE b, BYTE p, BYTE *mode, DWORD *id, BYTE *type, BYTE *dlc, BYTE *data, DWORD *high, DWORD *low)
 {
 	PORT
 	if (!o->count)
@@ -243,17 +243,17 @@ W CANFD_RecvCANMsg(B b, B p, B *mode, D *id, B *type, B *dlc, B *data, D *high, 
 	*dlc = f->dlc;
 	memcpy(data, f->data, length[f->dlc & 15]);
 	*high = f->time >> 32;
-	*low = (D)f->time;
+	*low = f->time;
 	return OK;
 }
 
-W CANFD_TrigTestFPGAFunc(B b)
+WORD CANFD_TrigTestFPGAFunc(BYTE b)
 {
 	CARD
 	return OK;
 }
 
-W CANFD_TrigTestFPGAFunc2(B b)
+WORD CANFD_TrigTestFPGAFunc2(BYTE b)
 {
 	CARD
 	return OK;
