@@ -35,7 +35,7 @@ static const BYTE length[16] = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 12, 16, 20, 24, 32, 
 
 #define BOARD if (b >= BOARDS) return ERR_BOARD_NO;
 #define CARD BOARD if (!card[b].active) return ERR_NOT_ACTIVE; struct card *c = &card[b];
-#define PORT CARD if (p >= PORTS) return ERR_PORT; struct port *o = &c->p[p];
+#define PORT CARD if (p >= PORTS) return ERR_PORT; struct port *port = &c->p[p];
 
 WORD CANFD_GetDllVersion(WORD *v)
 {
@@ -87,22 +87,22 @@ WORD CANFD_CloseBoard(BYTE b)
 WORD CANFD_Reset(BYTE b, BYTE p)
 {
 	PORT
-	o->started = o->count = o->tec = 0;
+	port->started = port->count = port->tec = 0;
 	return OK;
 }
 
 WORD CANFD_Init(BYTE b, BYTE p)
 {
 	PORT
-	o->started = 1;
+	port->started = 1;
 	return OK;
 }
 
 WORD CANFD_SetBitRate(BYTE b, BYTE p, DWORD n, DWORD d)
 {
 	PORT
-	o->rate[0] = n;
-	o->rate[1] = d;
+	port->rate[0] = n;
+	port->rate[1] = d;
 	return OK;
 }
 
@@ -110,16 +110,16 @@ WORD CANFD_SetBitRateWithSP(BYTE b, BYTE p, DWORD n, DWORD d, WORD nsp, WORD dsp
 {
 	PORT
 	CANFD_SetBitRate(b, p, n, d);
-	o->sp[0] = nsp;
-	o->sp[1] = dsp;
+	port->sp[0] = nsp;
+	port->sp[1] = dsp;
 	return OK;
 }
 
 WORD CANFD_GetBitRate(BYTE b, BYTE p, DWORD *n, DWORD *d)
 {
 	PORT
-	*n = o->rate[0];
-	*d = o->rate[1];
+	*n = port->rate[0];
+	*d = port->rate[1];
 	return OK;
 }
 
@@ -127,37 +127,37 @@ WORD CANFD_GetBitRateWithSP(BYTE b, BYTE p, DWORD *n, DWORD *d, WORD *nsp, WORD 
 {
 	PORT
 	CANFD_GetBitRate(b, p, n, d);
-	*nsp = o->sp[0];
-	*dsp = o->sp[1];
+	*nsp = port->sp[0];
+	*dsp = port->sp[1];
 	return OK;
 }
 
 WORD CANFD_SetFilterAllPass(BYTE b, BYTE p)
 {
 	PORT
-	o->acceptance = o->mask = 0;
+	port->acceptance = port->mask = 0;
 	return OK;
 }
 
 WORD CANFD_SetFilterFormat(BYTE b, BYTE p, BYTE f)
 {
 	PORT
-	o->format = f;
+	port->format = f;
 	return OK;
 }
 
 WORD CANFD_SetFilter(BYTE b, BYTE p, BYTE f, DWORD acceptance, DWORD mask)
 {
 	PORT
-	o->format = f;
-	o->acceptance = acceptance;
-	o->mask = mask;
+	port->format = f;
+	port->acceptance = acceptance;
+	port->mask = mask;
 	return OK;
 }
 
 #define OPTION(name, field) \
-	WORD CANFD_Set##name(BYTE b, BYTE p, BYTE v) { PORT o->field = v; return OK; } \
-	WORD CANFD_Get##name(BYTE b, BYTE p, BYTE *v) { PORT *v = o->field; return OK; }
+	WORD CANFD_Set##name(BYTE b, BYTE p, BYTE v) { PORT port->field = v; return OK; } \
+	WORD CANFD_Get##name(BYTE b, BYTE p, BYTE *v) { PORT *v = port->field; return OK; }
 OPTION(OPMode, opmode)
 OPTION(ISOCRCEn, isocrc)
 OPTION(FIFOStatus, fifo)
@@ -166,7 +166,7 @@ WORD CANFD_GetCANStatus(BYTE b, BYTE p, WORD *status, BYTE *tec, BYTE *rec)
 {
 	PORT
 	*status = *rec = 0;
-	*tec = o->tec;
+	*tec = port->tec;
 	return OK;
 }
 
@@ -211,32 +211,32 @@ WORD CANFD_SendCANMsg(BYTE b, BYTE p, BYTE mode, DWORD id, BYTE type, BYTE dlc, 
 	int acked = 0;
 	for (struct port *r = c->p; r < c->p + PORTS; r++)
 	{
-		if (r == o || !r->started)
+		if (r == port || !r->started)
 			continue;
 		acked = 1;
 		if ((id & r->mask) == (r->acceptance & r->mask) && r->count < QUEUE)
 			r->q[(r->head + r->count++) % QUEUE] = f;
 	}
 	if (!acked)
-		o->tec += 8;
+		port->tec += 8;
 	return OK;
 }
 
 WORD CANFD_RecvCANMsgCnt(BYTE b, BYTE p, WORD *n)
 {
 	PORT
-	*n = o->count;
+	*n = port->count;
 	return OK;
 }
 
 WORD CANFD_RecvCANMsg(BYTE b, BYTE p, BYTE *mode, DWORD *id, BYTE *type, BYTE *dlc, BYTE *data, DWORD *high, DWORD *low)
 {
 	PORT
-	if (!o->count)
+	if (!port->count)
 		return ERR_NO_MSG;
-	struct frame *f = &o->q[o->head];
-	o->head = (o->head + 1) % QUEUE;
-	o->count--;
+	struct frame *f = &port->q[port->head];
+	port->head = (port->head + 1) % QUEUE;
+	port->count--;
 	*mode = f->mode;
 	*id = f->id;
 	*type = f->type;
